@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace QuavoDor
+{
+	public partial class GrialLightTheme : global::Xamarin.Forms.ResourceDictionary
+	{
+		public GrialLightTheme()
+		{
+			// Loads the keyed XAML resources; without it, every key lookup fails.
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,29 @@
+namespace QuavoDor
+{
+    /// <summary>
+    /// Fails for anything that is not a non-blank string, and for text that parses to zero.
+    /// </summary>
+    public class IsNotZeroOrEmptyRule<T> : IValidationRule<T>
+    {
+        public string ValidationMessage { get; set; }
+
+        public bool Check(T value)
+        {
+            // A T that is not a string becomes null here and therefore fails the check.
+            var val = value as string;
+
+            if (string.IsNullOrWhiteSpace(val))
+            {
+                return false;
+            }
+
+            // Non-numeric or out-of-range text throws from int.Parse instead of returning false.
+            if (int.Parse(val) == 0)
+            {
+                return false;
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Globalization;
+
+using Xamarin.Forms;
+
+namespace QuavoDor
+{
+    public class NullableIntConverter : IValueConverter
+    {
+        /// <summary>
+        /// Null or non-int input becomes an empty string, so a missing value shows as blank.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var nullableInt = value as int?;
+
+            var setStr = string.Empty;
+            if (nullableInt.HasValue)
+            {
+                setStr = nullableInt.Value.ToString();
+            }
+
+            return setStr;
+        }
+
+        /// <summary>
+        /// Empty or unparsable text returns null instead of throwing; "42" gives 42 and "4x" gives
+        /// null.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var setStr = value as string;
+            int setInt;
+            int? getInt = null;
+            if (int.TryParse(setStr, out setInt))
+            {
+                getInt = setInt;
+            }
+
+            return getInt;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Text.RegularExpressions;
+
+namespace QuavoDor
+{
+    /// <summary>
+    /// Passes only when the text is exactly one digit, for example "7" but not "12".
+    /// </summary>
+    public class NumbersOnlyRule<T> : IValidationRule<T>
+    {
+        public string ValidationMessage { get; set; }
+
+        public bool Check(T value)
+        {
+            var textvalue = value as string;
+            // A null value reaches Regex.Match, which throws ArgumentNullException.
+            var r = new Regex("^\\d$");
+            var match = r.Match(textvalue);
+            return match.Success;
+        }
+    }
+}

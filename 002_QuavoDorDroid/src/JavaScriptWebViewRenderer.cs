@@ -1,0 +1,83 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Webkit;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using WebView = Android.Webkit.WebView;
+
+namespace QuavoDor.Droid
+{
+    public class JavaScriptWebViewRenderer : WebViewRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.OldElement is JavaScriptWebViewer oldWebView)
+            {
+                oldWebView.EvaluateJavascript = null;
+            }
+
+            if (e.NewElement is JavaScriptWebViewer webView)
+            {
+                // Lets shared code await script results: the script runs on the UI thread and the
+                // awaiting side blocks a pool thread until the callback fires. If Control is null
+                // the callback never runs and the wait never ends.
+                webView.EvaluateJavascript = async (js) =>
+                {
+                    var reset = new ManualResetEvent(false);
+                    var response = "";
+
+                    Device.BeginInvokeOnMainThread(() => Control?.EvaluateJavascript(
+                      js, new JavascriptCallback(r =>
+                      {
+                          response = r;
+                          reset.Set();
+                      })));
+
+                    await Task.Run(() => { reset.WaitOne(); });
+                    // A script returning nothing reports the text null, which is mapped to an
+                    // empty string.
+                    if (response == "null")
+                        response = string.Empty;
+                    return response;
+                };
+            }
+
+            if (Control != null && e.NewElement != null)
+                SetupControl();
+        }
+
+        void SetupControl()
+        {
+            Control.Settings.DomStorageEnabled = true;
+            Control.Settings.JavaScriptEnabled = true;
+            Control.Settings.MinimumFontSize = 0;
+            // Wide viewport is only turned on below API 21.
+            if ((int)global::Android.OS.Build.VERSION.SdkInt < 21)
+                Control.Settings.UseWideViewPort = true;
+        }
+
+
+    }
+
+    internal class JavascriptCallback : Java.Lang.Object, IValueCallback
+    {
+        private Action<string> _callback;
+
+        public JavascriptCallback(Action<string> callback)
+        {
+            _callback = callback;
+        }
+
+        /// <summary>
+        /// Called by the web view with the script result already serialized as JSON text.
+        /// </summary>
+        public void OnReceiveValue(Java.Lang.Object value)
+        {
+            _callback?.Invoke(Convert.ToString(value));
+        }
+
+    
+    }
+}
