@@ -40,4 +40,23 @@ namespace QuavoDor
         IVR = 1297
     }
 
+    /// <summary>
+    /// ID number types, as the server's lookup IDs.
+    /// </summary>
+    public enum BooleanLookups
+    {
+        National = 530,
+        Iqama = 1045,
+        NationalGCC = 30042,
+        Passport = 683
+    }
+
+    public enum enIDNumber
+    {
+        NationalID = 530,
+        Iqama = 1045,
+        GccId = 30042,
+        Passport = 683
+    }
+
 }

@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using QuavoDor.ViewModels.Dashboard;
 using QuavoDor.Helpers;
 using ModernHttpClient;
-using QuavoDor.Views.Welcome;
 using System.Net.Http;
 using Microsoft.AppCenter.Crashes;
 

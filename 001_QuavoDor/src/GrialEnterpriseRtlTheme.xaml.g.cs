@@ -24,7 +24,7 @@ namespace QuavoDor {
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
         private void InitializeComponent() {
             if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider != null)) {
-                if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider("QuavoDor.Themes.GrialEnterpriseRtlTheme.xaml") != null)) {
+                if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider(typeof(GrialEnterpriseRtlTheme).GetTypeInfo().Assembly.GetName(), "QuavoDor.Themes.GrialEnterpriseRtlTheme.xaml") != null)) {
                     this.__InitComponentRuntime();
                     return;
                 }
@@ -108,7 +108,6 @@ namespace QuavoDor {
                         this}, null)
             );
             global::Xamarin.Forms.Xaml.Internals.NameScopeProvider scopeProvider61 = new global::Xamarin.Forms.Xaml.Internals.NameScopeProvider();
-            serviceProvider61.Add(typeof(global::Xamarin.Forms.Xaml.Internals.INameScopeProvider), scopeProvider61);
             global::Xamarin.Forms.Internals.NameScope nameScope61 = new global::Xamarin.Forms.Internals.NameScope();
             scopeProvider61.NameScope = nameScope61;
             {
@@ -143,7 +142,6 @@ namespace QuavoDor {
                         this}, null)
             );
             global::Xamarin.Forms.Xaml.Internals.NameScopeProvider scopeProvider62 = new global::Xamarin.Forms.Xaml.Internals.NameScopeProvider();
-            serviceProvider62.Add(typeof(global::Xamarin.Forms.Xaml.Internals.INameScopeProvider), scopeProvider62);
             global::Xamarin.Forms.Internals.NameScope nameScope62 = new global::Xamarin.Forms.Internals.NameScope();
             scopeProvider62.NameScope = nameScope62;
             {

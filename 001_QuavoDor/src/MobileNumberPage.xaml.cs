@@ -1,11 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using QuavoDor.ViewModels;
 using QuavoDor.Resx;
-using QuavoDor.Validator;
 using System.Net.Http;
 using QuavoDor.Helpers;
-using QuavoDor.Services;
 using System.Text.RegularExpressions;
 using Xamarin.Forms.Xaml;
 
@@ -68,6 +65,7 @@ namespace QuavoDor
             // A fresh view model on every appearance resets the entered number and the loading
             // state each time the page is shown.
             BindingContext = new MobileNumberViewModel();
+            AddMobileNumberValidations((MobileNumberViewModel)BindingContext);
 
             if(_showWelcome)
             {
@@ -76,7 +74,7 @@ namespace QuavoDor
             }
         }
 
-        async Task BtnSubmit_Clicked (object sender, EventArgs e)
+        async void BtnSubmit_Clicked (object sender, EventArgs e)
         {
             MobileNumberViewModel viewModel = (MobileNumberViewModel)BindingContext;
             // The entry text is read and trimmed directly, so leading or trailing spaces do not

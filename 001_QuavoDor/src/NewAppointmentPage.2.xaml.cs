@@ -1,13 +1,10 @@
 using QuavoDor.Resx;
-using SharedMobile.Lib;
-using SharedMobile.Lib.Interfaces;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace QuavoDor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewAppointmentPage : ContentPage
     {      
         /// <summary>

@@ -1,13 +1,10 @@
-using QuavoDor.Exceptions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using QuavoDor.Resx;
 using QuavoDor.Helpers;
 using System;
-using Validation;
 using System.Linq;
 using System.Collections.Generic;
-using QuavoDor.Constants;
 using System.Globalization;
 
 namespace QuavoDor
@@ -375,7 +372,7 @@ namespace QuavoDor
                 // empty result means no slot was picked, so step 2 validation runs to show the
                 // required-field message instead of moving on.
                 string dateText = await calendarWebViewer.EvaluateJavascript("document.getElementById('hf_currentdatetime').value;");
-                if (string.IsNullOrEmpty(dateText))
+                if (string.IsNullOrEmpty(dateText?.Replace("\"", "")))
                 {
                     ValidateStep2();
                     return;

@@ -690,13 +690,15 @@ namespace QuavoDor
                     var result = await service.GetAppointmnetCategoriesBusinessUnits();
                     if (result.IsSuccess)
                     {
-                        // The service path fills only ID and Value; Value_Ar and Value_En stay
-                        // unset here, unlike the cache path above.
+                        // The same reshaping as the cache path above; Value reads the name from
+                        // Value_Ar and Value_En.
                         AppointmentCategories = result.Data.Where(a => a.BusinessUnitID == businessUnitID)
                         .Select(a => {
                             LookupResponse AppCategory = new LookupResponse();
                             AppCategory.ID = a.AppointmentCategoryID;
                             AppCategory.Value = a.AppointmentCategoryName;
+                            AppCategory.Value_Ar = a.AppointmentCategoryName_Ar;
+                            AppCategory.Value_En = a.AppointmentCategoryName_En;
                             return AppCategory;
                         }).ToList();
                     }

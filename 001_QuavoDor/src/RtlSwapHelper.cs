@@ -1,6 +1,3 @@
-using QuavoDor.Dependencies;
-using QuavoDor.Models;
-using QuavoDor.Views;
 using System;
 using System.Linq;
 using UXDivers.Artina.Shared;

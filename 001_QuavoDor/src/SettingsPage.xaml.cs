@@ -5,7 +5,6 @@ using System.Linq;
 using Xamarin.Forms;
 using QuavoDor.Helpers;
 using UXDivers.Artina.Shared;
-using QuavoDor.Providers.Services;
 
 namespace QuavoDor
 {

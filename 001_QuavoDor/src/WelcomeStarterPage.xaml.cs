@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using QuavoDor.Helpers.Resources;
 using QuavoDor.Helpers;
 using Microsoft.AppCenter.Analytics;
 
