@@ -7,6 +7,7 @@ using Java.Util;
 using Newtonsoft.Json;
 using QuavoDor.Helpers;
 using Xamarin.Forms;
+[assembly: Dependency(typeof(QuavoDor.Droid.DeviceCalendarManager))]
 
 namespace QuavoDor.Droid
 {

@@ -6,6 +6,7 @@ using Android.Webkit;
 using Java.Interop;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+[assembly: ExportRenderer(typeof(QuavoDor.HybridWebView), typeof(QuavoDor.Droid.HybridWebViewRenderer))]
 
 
 namespace QuavoDor.Droid

@@ -5,6 +5,7 @@ using Android.Webkit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using WebView = Android.Webkit.WebView;
+[assembly: ExportRenderer(typeof(QuavoDor.JavaScriptWebViewer), typeof(QuavoDor.Droid.JavaScriptWebViewRenderer))]
 
 namespace QuavoDor.Droid
 {

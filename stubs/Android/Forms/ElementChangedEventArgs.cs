@@ -1,0 +1,20 @@
+// Stands in for Xamarin.Forms.Platform.Android.ElementChangedEventArgs: a renderer's old and new
+// element.
+using System;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class ElementChangedEventArgs<TElement> : EventArgs
+        where TElement : Element
+    {
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        {
+            OldElement = oldElement;
+            NewElement = newElement;
+        }
+
+        public TElement OldElement { get; }
+
+        public TElement NewElement { get; }
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using QuavoDor.Backend;
+using QuavoDor.Phone;
+using Xunit;
+
+// Forms is global state: one app at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QuavoDor.Tests
+{
+    /// <summary>
+    /// Starts the app as the phone does, on a fresh phone: settings file in a temp folder, backend
+    /// replacement in-process on a free port, MainActivity started by the Android stand-in.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "quavodor-test-" + Guid.NewGuid().ToString("N"));
+
+        public AppFixture()
+        {
+            Environment.SetEnvironmentVariable("QUAVODOR_SETTINGS", Path.Combine(folder, "settings.json"));
+            Backend = BackendServer.Start();
+            Phone = Handset.Start(Backend.ApiUrl, Backend.CalendarUrl, Path.Combine(folder, "Downloads"));
+        }
+
+        public BackendServer Backend { get; }
+
+        public Handset Phone { get; }
+
+        public void Dispose()
+        {
+            Backend.Dispose();
+            Directory.Delete(folder, true);
+        }
+    }
+}
