@@ -28,6 +28,20 @@ namespace QuavoDor.Tests
 
         public Handset Phone { get; }
 
+        /// <summary>
+        /// Signs in from the first-run screen as a user would: English, the number, the SMS code,
+        /// the success alert; the dashboard is then on top.
+        /// </summary>
+        public void SignIn(string mobileNumber = "966500000001")
+        {
+            Phone.Tap("btnEnglish");
+            Phone.Type("EntryMobile", mobileNumber);
+            Phone.Tap("BtnSubmit");
+            Phone.Type("OTP", Backend.LastSmsCode(mobileNumber));
+            Phone.Tap("BtnValidate");
+            Phone.Answer("Close");
+        }
+
         public void Dispose()
         {
             Backend.Dispose();
