@@ -537,6 +537,9 @@ namespace QuavoDor
                 RemoveCompanyValidations(viewModel);
                 RemovePersonValidations(viewModel);
                 AddPersonValidations(viewModel);
+                // The clearing above also drops the ID-number rules of a type already chosen or pre-filled.
+                if (viewModel.SelectedIDNumberType.Value != null)
+                    AddIDNumberValidations();
             }
             else
             {
