@@ -5,7 +5,7 @@
 // so idle means: nothing queued or due, nothing in flight, for a short quiet time.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -250,56 +250,42 @@ namespace Xamarin.Forms.Platform.Android.Headless
             }
         }
 
-        // Counts the HTTP requests of every HttpClient in the process while they are in flight.
-        sealed class HttpActivity : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        // Counts the HTTP requests of every HttpClient in the process from their start until the
+        // response, content included, is handed to the caller (RequestStart/RequestStop of the
+        // System.Net.Http event source; the handler's own Stop comes before the content is read).
+        sealed class HttpActivity : EventListener
         {
-            readonly MainLoop loop;
-            readonly Dictionary<object, IDisposable> inFlight = new Dictionary<object, IDisposable>();
+            // Static: EventListener announces the existing sources from its own constructor.
+            static readonly Stack<IDisposable> inFlight = new Stack<IDisposable>();
+            static MainLoop loop;
 
-            HttpActivity(MainLoop loop)
+            public static void CountInto(MainLoop mainLoop)
             {
-                this.loop = loop;
+                loop = mainLoop;
+                new HttpActivity();
             }
 
-            public static void CountInto(MainLoop loop)
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                DiagnosticListener.AllListeners.Subscribe(new HttpActivity(loop));
-            }
-
-            public void OnNext(DiagnosticListener listener)
-            {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
+                if (source.Name == "System.Net.Http")
                 {
-                    listener.Subscribe(this, name => name.StartsWith("System.Net.Http.HttpRequestOut"));
+                    EnableEvents(source, EventLevel.Informational);
                 }
             }
 
-            public void OnNext(KeyValuePair<string, object> e)
+            protected override void OnEventWritten(EventWrittenEventArgs e)
             {
-                var request = e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value);
-                if (request == null)
-                {
-                    return;
-                }
                 lock (inFlight)
                 {
-                    if (e.Key.EndsWith(".Start"))
+                    if (e.EventName == "RequestStart")
                     {
-                        inFlight[request] = loop.Busy();
+                        inFlight.Push(loop.Busy());
                     }
-                    else if (e.Key.EndsWith(".Stop") && inFlight.Remove(request, out var busy))
+                    else if (e.EventName == "RequestStop" && inFlight.Count > 0)
                     {
-                        busy.Dispose();
+                        inFlight.Pop().Dispose();
                     }
                 }
-            }
-
-            public void OnCompleted()
-            {
-            }
-
-            public void OnError(Exception error)
-            {
             }
         }
     }
