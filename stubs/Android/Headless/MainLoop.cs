@@ -4,8 +4,9 @@
 // keeps the phone busy off the loop (HTTP requests of any HttpClient, web page loads) is counted,
 // so idle means: nothing queued or due, nothing in flight, for a short quiet time.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -250,11 +251,13 @@ namespace Xamarin.Forms.Platform.Android.Headless
             }
         }
 
-        // Counts the HTTP requests of every HttpClient in the process while they are in flight.
-        sealed class HttpActivity : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        // Counts the HTTP requests of every HttpClient in the process, from the call (RequestStart is
+        // written on the caller's thread, before the handler may go async) until the body is read
+        // (RequestStop): the System.Net.Http event source.
+        sealed class HttpActivity : EventListener
         {
+            readonly ConcurrentStack<IDisposable> inFlight = new ConcurrentStack<IDisposable>();
             readonly MainLoop loop;
-            readonly Dictionary<object, IDisposable> inFlight = new Dictionary<object, IDisposable>();
 
             HttpActivity(MainLoop loop)
             {
@@ -263,43 +266,27 @@ namespace Xamarin.Forms.Platform.Android.Headless
 
             public static void CountInto(MainLoop loop)
             {
-                DiagnosticListener.AllListeners.Subscribe(new HttpActivity(loop));
+                new HttpActivity(loop);
             }
 
-            public void OnNext(DiagnosticListener listener)
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
+                if (source.Name == "System.Net.Http")
                 {
-                    listener.Subscribe(this, name => name.StartsWith("System.Net.Http.HttpRequestOut"));
+                    EnableEvents(source, EventLevel.Informational);
                 }
             }
 
-            public void OnNext(KeyValuePair<string, object> e)
+            protected override void OnEventWritten(EventWrittenEventArgs e)
             {
-                var request = e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value);
-                if (request == null)
+                if (e.EventName == "RequestStart" && loop != null)
                 {
-                    return;
+                    inFlight.Push(loop.Busy());
                 }
-                lock (inFlight)
+                else if (e.EventName == "RequestStop" && inFlight.TryPop(out var busy))
                 {
-                    if (e.Key.EndsWith(".Start"))
-                    {
-                        inFlight[request] = loop.Busy();
-                    }
-                    else if (e.Key.EndsWith(".Stop") && inFlight.Remove(request, out var busy))
-                    {
-                        busy.Dispose();
-                    }
+                    busy.Dispose();
                 }
-            }
-
-            public void OnCompleted()
-            {
-            }
-
-            public void OnError(Exception error)
-            {
             }
         }
     }
