@@ -18,6 +18,7 @@ namespace Xamarin.Forms.Platform.Android.Headless
         readonly HashSet<Page> watched = new HashSet<Page>();
         readonly List<PendingAlert> alerts = new List<PendingAlert>();
         List<Page> shown = new List<Page>();
+        Page mainPage;
         bool windowShown;
         bool syncing;
         bool again;
@@ -45,6 +46,7 @@ namespace Xamarin.Forms.Platform.Android.Headless
                 Sync();
             };
             application.PropertyChanged += OnPropertyChanged;
+            mainPage = application.MainPage;
             foreach (var child in ((IElementController)application).LogicalChildren)
             {
                 Attach(child);
@@ -172,6 +174,12 @@ namespace Xamarin.Forms.Platform.Android.Headless
 
         void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // A new MainPage raises no DescendantAdded: the window takes it over as Android's SetPage does.
+            if (sender == Application && e.PropertyName == "MainPage")
+            {
+                Detach(mainPage);
+                Attach(mainPage = Application.MainPage);
+            }
             if (e.PropertyName == "MainPage" || e.PropertyName == "CurrentPage" || e.PropertyName == "Detail")
             {
                 Sync();
