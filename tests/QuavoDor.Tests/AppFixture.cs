@@ -26,7 +26,7 @@ namespace QuavoDor.Tests
 
         public BackendServer Backend { get; }
 
-        public Handset Phone { get; }
+        public Handset Phone { get; private set; }
 
         /// <summary>
         /// Signs in from the first-run screen as a user would: English, the number, the SMS code,
@@ -40,6 +40,13 @@ namespace QuavoDor.Tests
             Phone.Type("OTP", Backend.LastSmsCode(mobileNumber));
             Phone.Tap("BtnValidate");
             Phone.Answer("Close");
+        }
+
+        /// <summary>The user closes the app and starts it again from the launcher: same settings file and server.</summary>
+        public void Restart()
+        {
+            Phone.Activity.Finish();
+            Phone = Handset.Start(Backend.ApiUrl, Backend.CalendarUrl, Path.Combine(folder, "Downloads"));
         }
 
         public void Dispose()
