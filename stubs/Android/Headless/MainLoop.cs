@@ -4,6 +4,7 @@
 // keeps the phone busy off the loop (HTTP requests of any HttpClient, web page loads) is counted,
 // so idle means: nothing queued or due, nothing in flight, for a short quiet time.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics.Tracing;
 using System.Linq;
@@ -250,19 +251,22 @@ namespace Xamarin.Forms.Platform.Android.Headless
             }
         }
 
-        // Counts the HTTP requests of every HttpClient in the process from their start until the
-        // response, content included, is handed to the caller (RequestStart/RequestStop of the
-        // System.Net.Http event source; the handler's own Stop comes before the content is read).
+        // Counts the HTTP requests of every HttpClient in the process, from the call (RequestStart is
+        // written on the caller's thread, before the handler may go async) until the body is read
+        // (RequestStop): the System.Net.Http event source.
         sealed class HttpActivity : EventListener
         {
-            // Static: EventListener announces the existing sources from its own constructor.
-            static readonly Stack<IDisposable> inFlight = new Stack<IDisposable>();
-            static MainLoop loop;
+            readonly ConcurrentStack<IDisposable> inFlight = new ConcurrentStack<IDisposable>();
+            readonly MainLoop loop;
 
-            public static void CountInto(MainLoop mainLoop)
+            HttpActivity(MainLoop loop)
             {
-                loop = mainLoop;
-                new HttpActivity();
+                this.loop = loop;
+            }
+
+            public static void CountInto(MainLoop loop)
+            {
+                new HttpActivity(loop);
             }
 
             protected override void OnEventSourceCreated(EventSource source)
@@ -275,16 +279,13 @@ namespace Xamarin.Forms.Platform.Android.Headless
 
             protected override void OnEventWritten(EventWrittenEventArgs e)
             {
-                lock (inFlight)
+                if (e.EventName == "RequestStart" && loop != null)
                 {
-                    if (e.EventName == "RequestStart")
-                    {
-                        inFlight.Push(loop.Busy());
-                    }
-                    else if (e.EventName == "RequestStop" && inFlight.Count > 0)
-                    {
-                        inFlight.Pop().Dispose();
-                    }
+                    inFlight.Push(loop.Busy());
+                }
+                else if (e.EventName == "RequestStop" && inFlight.TryPop(out var busy))
+                {
+                    busy.Dispose();
                 }
             }
         }
