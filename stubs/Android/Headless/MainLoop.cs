@@ -5,7 +5,7 @@
 // so idle means: nothing queued or due, nothing in flight, for a short quiet time.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -250,56 +250,38 @@ namespace Xamarin.Forms.Platform.Android.Headless
             }
         }
 
-        // Counts the HTTP requests of every HttpClient in the process while they are in flight.
-        sealed class HttpActivity : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        // Counts the HTTP requests of every HttpClient in the process from the send call (on the
+        // sending thread, so an app request is counted before the loop goes quiet) until the
+        // response is read: the System.Net.Http events RequestStart / RequestStop. The handler's own
+        // diagnostics start only after a hop to the thread pool, too late under load.
+        sealed class HttpActivity : EventListener
         {
-            readonly MainLoop loop;
-            readonly Dictionary<object, IDisposable> inFlight = new Dictionary<object, IDisposable>();
-
-            HttpActivity(MainLoop loop)
-            {
-                this.loop = loop;
-            }
+            static MainLoop counted;
 
             public static void CountInto(MainLoop loop)
             {
-                DiagnosticListener.AllListeners.Subscribe(new HttpActivity(loop));
+                counted = loop;
+                new HttpActivity();
             }
 
-            public void OnNext(DiagnosticListener listener)
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
+                if (source.Name == "System.Net.Http")
                 {
-                    listener.Subscribe(this, name => name.StartsWith("System.Net.Http.HttpRequestOut"));
+                    EnableEvents(source, EventLevel.Informational);
                 }
             }
 
-            public void OnNext(KeyValuePair<string, object> e)
+            protected override void OnEventWritten(EventWrittenEventArgs e)
             {
-                var request = e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value);
-                if (request == null)
+                if (e.EventName == "RequestStart")
                 {
-                    return;
+                    Interlocked.Increment(ref counted.busy);
                 }
-                lock (inFlight)
+                else if (e.EventName == "RequestStop")
                 {
-                    if (e.Key.EndsWith(".Start"))
-                    {
-                        inFlight[request] = loop.Busy();
-                    }
-                    else if (e.Key.EndsWith(".Stop") && inFlight.Remove(request, out var busy))
-                    {
-                        busy.Dispose();
-                    }
+                    counted.Done();
                 }
-            }
-
-            public void OnCompleted()
-            {
-            }
-
-            public void OnError(Exception error)
-            {
             }
         }
     }
