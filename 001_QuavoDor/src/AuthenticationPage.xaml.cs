@@ -48,9 +48,9 @@ namespace QuavoDor
                 if (response.IsSuccess)
                 {
                     // The session and phone number are stored before the dashboard opens, so the
-                    // dashboard can read them. The expiry is stored as text through ToString.
+                    // dashboard can read them. The expiry is stored as ISO 8601 text, read alike in both languages.
                     Settings.SessionId = response.Data.SessionID;
-                    Settings.SessionExpiryDate = response.Data.SessionExpiryDate.ToString();
+                    Settings.SessionExpiryDate = response.Data.SessionExpiryDate.ToString("o");
                     Settings.MobileNumber = _mobileNumber;
                     Settings.RequesterContactNumber = _mobileNumber;
 
