@@ -44,13 +44,12 @@ namespace QuavoDor.Tests
             app.Phone.Tap("2");
             Assert.Contains(app.Phone.Screen().Items, i => i.Kind == "item" && i.Text.EndsWith("محجوز"));
 
-            app.Phone.Activity.Finish();
-            var phone = Handset.Start(app.Backend.ApiUrl, app.Backend.CalendarUrl, Path.GetTempPath());
-            Assert.Contains(phone.Screen().Items, i => i.Text == "موعد جديد");
+            app.Restart();
+            Assert.Contains(app.Phone.Screen().Items, i => i.Text == "موعد جديد");
             Assert.Equal(typeof(MyAppRtlTheme), Application.Current.Resources.MergedWith);
-            tiles = (DashboardViewModel)phone.Screen().Page.BindingContext;
-            phone.Tap("6");
-            phone.Pick("PickerLanguage", "English");
+            tiles = (DashboardViewModel)app.Phone.Screen().Page.BindingContext;
+            app.Phone.Tap("6");
+            app.Phone.Pick("PickerLanguage", "English");
 
             Assert.Equal("New Appointment", tiles.DashboardList[0].Title);
             Assert.Equal(typeof(MyAppTheme), Application.Current.Resources.MergedWith);
