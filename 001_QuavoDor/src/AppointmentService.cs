@@ -9,7 +9,7 @@ namespace QuavoDor
 {
     /// <summary>
     /// Wraps each appointment endpoint in an ApiResponse. On failure the body is read as a JSON
-    /// string and stored as ErrorMessage.
+    /// string and stored as ErrorMessage, or the status's reason phrase when it is not one.
     /// </summary>
     public class AppointmentService : BaseService
     {
@@ -47,9 +47,9 @@ namespace QuavoDor
                 {
                     apiresponse.IsSuccess = false;
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    // Error bodies must be a JSON-encoded string. Any other shape, such as an
-                    // object, makes DeserializeObject throw instead of filling ErrorMessage.
-                    var errorMsg = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    // Error bodies are a JSON-encoded string. Any other shape, such as an object,
+                    // gives the status's reason phrase as ErrorMessage.
+                    var errorMsg = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                     apiresponse.ErrorMessage = errorMsg;
                 }
                 return apiresponse;
@@ -80,7 +80,7 @@ namespace QuavoDor
                 else
                 {
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    var errorMsg = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    var errorMsg = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                     apiresponse.IsSuccess = false;
                     apiresponse.Data = false;
                     apiresponse.ErrorMessage = errorMsg;
@@ -111,7 +111,7 @@ namespace QuavoDor
                 {
                     apiresponse.IsSuccess = false;
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    var errorMsg = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    var errorMsg = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                     apiresponse.ErrorMessage = errorMsg;
                 }
                 return apiresponse;
@@ -144,7 +144,7 @@ namespace QuavoDor
                     apiresponse.Data = false;
                     // This is read only on failure. A success body is ignored.
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    apiresponse.ErrorMessage = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    apiresponse.ErrorMessage = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                 }
                 return apiresponse;
             }
@@ -168,7 +168,7 @@ namespace QuavoDor
                 {
                     apiresponse.IsSuccess = false;
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    var errorMsg = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    var errorMsg = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                     apiresponse.ErrorMessage = errorMsg;
                 }
                 return apiresponse;
@@ -195,7 +195,7 @@ namespace QuavoDor
                 {
                     apiresponse.IsSuccess = false;
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    var errorMsg = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    var errorMsg = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                     apiresponse.ErrorMessage = errorMsg;
                 }
                 return apiresponse;
@@ -207,9 +207,9 @@ namespace QuavoDor
         /// </summary>
         public async Task<ApiResponse<List<TimeSlot>>> GetAvailableAppointmentTimeSlots(DateTime date, int BusinessUnitID, int categoryID)
         {
-            // The date is formatted with the current culture's default DateTime format. The URL
-            // text therefore depends on the device locale and includes a time part.
-            var url = string.Format(GetAvailableAppointmentTimeSlotsServiceUrl(), date, BusinessUnitID, categoryID, (int)CurrentLanguage());
+            // The date is formatted with the invariant culture, date only, so the URL text is the
+            // same on any device locale, such as 2024-03-07.
+            var url = string.Format(GetAvailableAppointmentTimeSlotsServiceUrl(), date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), BusinessUnitID, categoryID, (int)CurrentLanguage());
             var apiresponse = new ApiResponse<List<TimeSlot>>();
             using (var response = await GetClientResponse(url))
             {
@@ -224,7 +224,7 @@ namespace QuavoDor
                 {
                     apiresponse.IsSuccess = false;
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    var errorMsg = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    var errorMsg = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                     apiresponse.ErrorMessage = errorMsg;
                 }
                 return apiresponse;
@@ -251,7 +251,7 @@ namespace QuavoDor
                 {
                     apiresponse.IsSuccess = false;
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
-                    var errorMsg = JsonConvert.DeserializeObject<string>(errorMsgJson);
+                    var errorMsg = ReadErrorBody<string>(errorMsgJson) ?? response.ReasonPhrase;
                     apiresponse.ErrorMessage = errorMsg;
                 }
                 return apiresponse;

@@ -23,7 +23,7 @@ namespace QuavoDor
         /// <summary>
         /// Sends no SessionID header, since no session exists yet. On success the body is
         /// deserialized as Authenticator; on failure the body is read as a JSON string and becomes
-        /// ErrorMessage.
+        /// ErrorMessage, or the status's reason phrase when it is not one.
         /// </summary>
         public async Task<ApiResponse<Authenticator>> Authenticate(string mobileNumber)
         {
@@ -52,8 +52,8 @@ namespace QuavoDor
                     apiResponse.IsSuccess = false;
                     var error = await responseMessage.Content.ReadAsStringAsync();
                     // Error bodies are expected to be a JSON string literal; a body of any other
-                    // shape makes DeserializeObject throw, and that exception reaches the caller.
-                    var errorResponse = JsonConvert.DeserializeObject<string>(error);
+                    // shape gives the status's reason phrase instead.
+                    var errorResponse = ReadErrorBody<string>(error) ?? responseMessage.ReasonPhrase;
                     apiResponse.ErrorMessage = errorResponse;
                 }
                 return apiResponse;
@@ -91,7 +91,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var error = await responseMessage.Content.ReadAsStringAsync();
-                    var errorResponse = JsonConvert.DeserializeObject<string>(error);
+                    var errorResponse = ReadErrorBody<string>(error) ?? responseMessage.ReasonPhrase;
                     apiResponse.ErrorMessage = errorResponse;
                 }
                 return apiResponse;

@@ -5,6 +5,7 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
 using ModernHttpClient;
+using Newtonsoft.Json;
 using QuavoDor.Resx;
 using QuavoDor.Helpers;
 
@@ -74,6 +75,22 @@ namespace QuavoDor
             {
                 Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(new MobileNumberPage());
                 Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.StringError, AppResources.MessageTimeout, AppResources.ButtonClose);
+            }
+        }
+
+        /// <summary>
+        /// Reads an error body as T. A body of another shape, such as an HTML page, plain text or
+        /// another JSON type, gives null, so the caller still returns a failed response.
+        /// </summary>
+        public T ReadErrorBody<T>(string errorMsgJson) where T : class
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(errorMsgJson);
+            }
+            catch (JsonException)
+            {
+                return null;
             }
         }
 

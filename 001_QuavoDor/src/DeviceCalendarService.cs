@@ -111,7 +111,8 @@ namespace QuavoDor
             catch(Exception ex)
             {
                 Logger.Log(ex);
-                Application.Current.MainPage.DisplayAlert(Resx.AppResources.ErrorMessage, Resx.AppResources.ErrorMessageRemoveEvent, Resx.AppResources.ButtonClose);
+                // Callers run this on a worker thread, so the alert is handed to the UI thread.
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert(Resx.AppResources.ErrorMessage, Resx.AppResources.ErrorMessageRemoveEvent, Resx.AppResources.ButtonClose));
             }
 
             // Runs even after an exception. Because appointmentRemindersJson only changes after a

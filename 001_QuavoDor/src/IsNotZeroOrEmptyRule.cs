@@ -1,7 +1,8 @@
 namespace QuavoDor
 {
     /// <summary>
-    /// Fails for anything that is not a non-blank string, and for text that parses to zero.
+    /// Fails for anything that is not a non-blank string, for text that is not a whole number,
+    /// and for text that parses to zero.
     /// </summary>
     public class IsNotZeroOrEmptyRule<T> : IValidationRule<T>
     {
@@ -17,8 +18,8 @@ namespace QuavoDor
                 return false;
             }
 
-            // Non-numeric or out-of-range text throws from int.Parse instead of returning false.
-            if (int.Parse(val) == 0)
+            // Non-numeric or out-of-range text fails like zero.
+            if (!int.TryParse(val, out var number) || number == 0)
             {
                 return false;
             }

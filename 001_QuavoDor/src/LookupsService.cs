@@ -38,7 +38,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -64,7 +64,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -92,7 +92,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -124,7 +124,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -150,7 +150,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -176,7 +176,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -202,7 +202,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -228,7 +228,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -259,7 +259,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -285,7 +285,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;
@@ -311,7 +311,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;

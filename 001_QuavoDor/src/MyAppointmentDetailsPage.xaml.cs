@@ -128,11 +128,11 @@ namespace QuavoDor
             catch (Exception ex)
             {
                 Logger.Log(ex);
-                // Runs on the worker thread started by Task.Run, not the UI thread, and the
-                // returned task is not awaited; by this time the page may already be popped.
-                DisplayAlert(AppResources.ErrorMessage,
+                // Runs on the worker thread started by Task.Run, so the alert is handed to the UI
+                // thread; by this time the page may already be popped.
+                Device.BeginInvokeOnMainThread(() => DisplayAlert(AppResources.ErrorMessage,
                             AppResources.ErrorMessageRemoveEvent,
-                            AppResources.ButtonClose);
+                            AppResources.ButtonClose));
             }
         }
 

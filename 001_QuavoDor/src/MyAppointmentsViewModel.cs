@@ -60,11 +60,11 @@ namespace QuavoDor
 		{
 			try
 			{
-				// The alert does not stop the load; execution continues to the service call after
-				// it is closed.
+				// Without a connection nothing is requested once the alert is closed.
 				if (!IsInternetConnected())
 				{
 					await Application.Current.MainPage.DisplayAlert(AppResources.StringInternetUnavailable, AppResources.MessageInternetDisconnection, AppResources.ButtonClose);
+					return;
 				}
 
 				IsLoading = true;
@@ -146,8 +146,8 @@ namespace QuavoDor
 			catch (Exception ex)
 			{
 				Logger.Log(ex);
-				// Not awaited, since this method is synchronous and may run off the UI thread.
-				Application.Current.MainPage.DisplayAlert(AppResources.ErrorMessage, AppResources.ErrorMessageCancelAppointment, AppResources.ButtonClose);
+				// This method runs off the UI thread, so the alert is handed to it.
+				Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert(AppResources.ErrorMessage, AppResources.ErrorMessageCancelAppointment, AppResources.ButtonClose));
 			}
 		}
 

@@ -502,7 +502,6 @@ namespace QuavoDor
                 if (!viewModel.IsInternetConnected())
                 {
                     DisplayAlert(AppResources.StringInternetUnavailable, AppResources.MessageInternetDisconnection, AppResources.ButtonClose);
-                    return;
                 }
                 else
                 {

@@ -817,9 +817,12 @@ namespace QuavoDor
             }
             catch (Exception ex)
             {
-                // Errors here are only logged; unlike the other loaders, no alert is shown, and
-                // the organization list keeps its previous contents.
+                // The previous centre's organizations are dropped, so none of them can be booked
+                // for this centre.
                 Logger.Log(ex);
+                RelatedToBusinessUnits = new List<LookupResponse>();
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(
+                    AppResources.ErrorMessage, AppResources.ErrorMessagePCCs, AppResources.ButtonClose);
             }
         }
 

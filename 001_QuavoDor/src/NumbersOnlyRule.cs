@@ -12,9 +12,9 @@ namespace QuavoDor
         public bool Check(T value)
         {
             var textvalue = value as string;
-            // A null value reaches Regex.Match, which throws ArgumentNullException.
+            // A null value, or a T that is not a string, is matched as empty text and fails.
             var r = new Regex("^\\d$");
-            var match = r.Match(textvalue);
+            var match = r.Match(textvalue ?? string.Empty);
             return match.Success;
         }
     }

@@ -243,7 +243,7 @@ namespace QuavoDor
                     {
                         // Only when the page was opened from My Appointments; otherwise the user
                         // stays here after saving.
-                        await Navigation.PushAsync(new MyAppointmentsPage() );
+                        await Navigation.PopAsync();
                     }
                 }
             }

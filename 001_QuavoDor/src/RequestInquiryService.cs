@@ -17,9 +17,10 @@ namespace QuavoDor
             var apiresponse = new ApiResponse<string>();
             using (var response = await GetClientResponse(url))
             {
-                // The body is parsed before the status is checked, so both outcomes need a JSON
-                // string body. A non-string body throws here.
-                var result = JsonConvert.DeserializeObject<string>(await response.Content.ReadAsStringAsync());
+                // The body is parsed before the status is checked, so both outcomes expect a JSON
+                // string body. A non-string body gives null, and a failure then reports the
+                // status's reason phrase.
+                var result = ReadErrorBody<string>(await response.Content.ReadAsStringAsync());
                 if (response.IsSuccessStatusCode)
                 {
                     apiresponse.IsSuccess = true;
@@ -28,7 +29,7 @@ namespace QuavoDor
                 else
                 {
                     apiresponse.IsSuccess = false;
-                    apiresponse.ErrorMessage = result;
+                    apiresponse.ErrorMessage = result ?? response.ReasonPhrase;
                 }
                 return apiresponse;
             }

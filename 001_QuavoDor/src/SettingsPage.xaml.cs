@@ -12,6 +12,7 @@ namespace QuavoDor
     {
         private int count;
         private long startSeconds;
+        private EventHandler<ToggledEventArgs> _developerOptionsHandler;
 
         #region Constructors
         public SettingsPage()
@@ -44,11 +45,14 @@ namespace QuavoDor
                         PickerLanguage.SelectedIndex = 1;
                 }
 
-                // Flipping the developer switch hides the panel again.
-                DeveloperOptions.Toggled += (sender, e) =>
+                // Flipping the developer switch hides the panel again. The handler of an earlier
+                // appearance is removed first, so only one is attached.
+                DeveloperOptions.Toggled -= _developerOptionsHandler;
+                _developerOptionsHandler = (sender, e) =>
                 {
                     innerStack.IsVisible = false;
                 };
+                DeveloperOptions.Toggled += _developerOptionsHandler;
             }
             catch (Exception ex)
             {
@@ -107,9 +111,9 @@ namespace QuavoDor
         {
             try
             {
-                // Only the seconds part of the clock is used, a value from 0 to 59. A startSeconds
-                // of 0 means no run of taps has begun.
-                var seconds = DateTime.Now.Second;
+                // The clock in whole seconds, so a run may cross a minute. A startSeconds of 0
+                // means no run of taps has begun.
+                var seconds = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
                 // A run starts over when more than 3 seconds have passed since its first tap. With
                 // a first tap at second 10, taps up to second 13 add to the count, and a tap at
                 // second 14 sets the count back to 1.
@@ -139,9 +143,9 @@ namespace QuavoDor
         {
             try
             {
-                // A null editor text throws here; the catch logs it, and no alert is shown.
-                Settings.BaseUrl = EntryBaseUrl.Text.Trim();
-                Settings.BaseCalendarUrl = EntryBaseCalendarUrl.Text.Trim();
+                // A null editor text is saved as empty, which means the built-in address.
+                Settings.BaseUrl = (EntryBaseUrl.Text ?? string.Empty).Trim();
+                Settings.BaseCalendarUrl = (EntryBaseCalendarUrl.Text ?? string.Empty).Trim();
                 DisplayAlert(AppResources.StringSuccessfulSave, AppResources.StringSuccessfulSave, AppResources.ButtonClose);
             }
             catch (Exception ex)

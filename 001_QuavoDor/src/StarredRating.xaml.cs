@@ -21,15 +21,24 @@ namespace QuavoDor
 			}
 		}
 
+		string starsGroupName = System.Guid.NewGuid().ToString();
+
 		/// <summary>
-		/// Read only in the constructor, so setting it later changes no behavior. Each rating
-		/// starts with a group of its own, so several ratings on a page stay apart.
+		/// Each rating starts with a group of its own, so several ratings on a page stay apart. A
+		/// name set in markup or code, after the constructor, moves the five stars to that group.
 		/// </summary>
 		public string StarsGroupName
 		{
-			get;
-			set;
-		} = System.Guid.NewGuid().ToString();
+			get { return starsGroupName; }
+			set
+			{
+				starsGroupName = value;
+				foreach (var star in new[] { starOne, starTwo, starThree, starFour, starFive })
+				{
+					star.GroupName = value;
+				}
+			}
+		}
 
 		/// <summary>
 		/// The chosen score: the number of starred stars, 0 when none is chosen.

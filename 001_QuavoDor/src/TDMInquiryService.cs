@@ -31,9 +31,10 @@ namespace QuavoDor
                     apiresponse.IsSuccess = false;
                     var errorMsgJson = await response.Content.ReadAsStringAsync();
                     // Unlike the other services, errors here are parsed as an ErrorMessage object,
-                    // and its Message field is used.
-                    var errorMsg = JsonConvert.DeserializeObject<ErrorMessage>(errorMsgJson);
-                    apiresponse.ErrorMessage = errorMsg.Message;
+                    // and its Message field is used; an empty body or one of another shape gives
+                    // the status's reason phrase.
+                    var errorMsg = ReadErrorBody<ErrorMessage>(errorMsgJson);
+                    apiresponse.ErrorMessage = errorMsg?.Message ?? response.ReasonPhrase;
                 }
                 return apiresponse;
             }

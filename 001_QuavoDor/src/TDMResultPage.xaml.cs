@@ -166,6 +166,9 @@ namespace QuavoDor {
 
         private void AddValidations(TDMResultViewModel viewModel)
         {
+            // The view model keeps its rules when the page appears again.
+            if (viewModel.RequestNumber.Validations.Count > 0)
+                return;
             viewModel.SelectedIDNumberType.Validations.Add(new IsNotNullRule<LookupResponse>() { ValidationMessage = Resx.AppResources.StringRequiredField });
             viewModel.RequestNumber.Validations.Add(new IsNotNullOrEmptyRule<string>() { ValidationMessage = Resx.AppResources.StringRequiredField });
         }

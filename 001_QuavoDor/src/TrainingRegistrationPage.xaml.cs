@@ -354,6 +354,9 @@ namespace QuavoDor
         private void AddValidations()
         {
             TrainingRegistrationViewModel viewModel = (TrainingRegistrationViewModel)BindingContext;
+            // The view model keeps its rules when the page appears again.
+            if (viewModel.SelectedPCC.Validations.Count > 0)
+                return;
             viewModel.SelectedPCC.Validations.Add(new IsNotNullRule<LookupResponse> { ValidationMessage = AppResources.StringRequiredField });
             viewModel.SelectedIDNumberType.Validations.Add(new IsNotNullRule<LookupResponse> { ValidationMessage = AppResources.StringRequiredField});
             viewModel.Name.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField});

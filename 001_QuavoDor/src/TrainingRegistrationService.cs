@@ -44,7 +44,7 @@ namespace QuavoDor
                 {
                     apiResponse.IsSuccess = false;
                     var str = await response.Content.ReadAsStringAsync();
-                    var error = JsonConvert.DeserializeObject<string>(str);
+                    var error = ReadErrorBody<string>(str) ?? response.ReasonPhrase;
                     apiResponse.ErrorMessage = error;
                 }
                 return apiResponse;

@@ -344,10 +344,9 @@ namespace QuavoDor
             LoadDataForJobTitles();
             LoadDataForExperienceLevels();
            
-            // Stored details are filled in right after the loaders start. The stored ID type can
-            // only be preselected if IDNumberTypes is already set at this point, which happens
-            // when the cached list was used, because that branch assigns the list before any
-            // await.
+            // Stored details are filled in right after the loaders start. The stored ID type is
+            // preselected here when the cached list was used, because that branch assigns the
+            // list before any await; a list fetched from the service fills them in again.
             LoadPersonalInformation();
             // This line runs as soon as the four loaders have started, not when they have
             // finished. Each loader is async void, so it returns to this method at its first
@@ -385,6 +384,7 @@ namespace QuavoDor
                 if (result.IsSuccess)
                 {
                     IDNumberTypes = result.Data;
+                    LoadPersonalInformation();
                 }
                 else
                 {
@@ -531,11 +531,14 @@ namespace QuavoDor
                 IsLoading = true;
                 var lookupsService = new LookupsService();
                 var result = await lookupsService.GetTrainingPrograms(JobTitleID, ExperienceLevelID, PCCID);
-                // A failed result shows no alert and leaves TrainingPrograms as it was. Only an
-                // exception tells the user that something went wrong.
+                // A failed result shows the server's message and leaves TrainingPrograms as it was.
                 if(result.IsSuccess)
                 {
                     TrainingPrograms = result.Data;
+                }
+                else
+                {
+                    await Application.Current.MainPage.DisplayAlert(AppResources.StringError, result.ErrorMessage, AppResources.ButtonClose);
                 }
                 
             }

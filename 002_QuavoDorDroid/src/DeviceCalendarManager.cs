@@ -151,6 +151,7 @@ namespace QuavoDor.Droid
                 // empty and the broader one is tried.
                 if (calCursor.Count <= 0)
                 {
+                    calCursor.Close();
                     calCursor = resolver.Query(contentUri, calProjection, "visible = 1", null, "_id ASC");
                 }
                 if (calCursor.MoveToFirst())
@@ -172,9 +173,8 @@ namespace QuavoDor.Droid
                         DeviceCalendar deviceCalendar = new DeviceCalendar() { Id = calId, CalendarDisplayName = calName, AccountName = accountName };
                         calendarList.Add(deviceCalendar);
                     } while (calCursor.MoveToNext());
-
-                    calCursor.Close();
                 }
+                calCursor.Close();
             }
             return calendarList;
 

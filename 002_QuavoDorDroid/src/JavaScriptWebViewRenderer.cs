@@ -22,19 +22,25 @@ namespace QuavoDor.Droid
             if (e.NewElement is JavaScriptWebViewer webView)
             {
                 // Lets shared code await script results: the script runs on the UI thread and the
-                // awaiting side blocks a pool thread until the callback fires. If Control is null
-                // the callback never runs and the wait never ends.
+                // awaiting side blocks a pool thread until the callback fires. If Control is null,
+                // as after the renderer is torn down, the wait ends at once with no result.
                 webView.EvaluateJavascript = async (js) =>
                 {
-                    var reset = new ManualResetEvent(false);
+                    using var reset = new ManualResetEvent(false);
                     var response = "";
 
-                    Device.BeginInvokeOnMainThread(() => Control?.EvaluateJavascript(
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (Control == null)
+                            reset.Set();
+                        else
+                            Control.EvaluateJavascript(
                       js, new JavascriptCallback(r =>
                       {
                           response = r;
                           reset.Set();
-                      })));
+                      }));
+                    });
 
                     await Task.Run(() => { reset.WaitOne(); });
                     // A script returning nothing reports the text null, which is mapped to an

@@ -94,6 +94,22 @@ namespace QuavoDor.Tests
         }
 
         [Fact]
+        public void TheCalendarPagesScriptAnswersNothingOnceThePageIsGone()
+        {
+            Open();
+            Step1("Riyadh Central Laboratory", "Pre-marriage Tests", "Pre-marriage Test");
+            var calendar = (JavaScriptWebViewer)app.Phone.Screen().Page.FindByName("calendarWebViewer");
+            while (app.Phone.Screen().CanGoBack)
+            {
+                app.Phone.Back();
+            }
+
+            var answer = Task.Run(() => calendar.EvaluateJavascript("document.getElementById('hf_currentdatetime').value;"));
+            Assert.True(answer.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal("", answer.Result);
+        }
+
+        [Fact]
         public void BookingForSomeoneElseIsACompanyBookingOfSeveralTests()
         {
             Open(cachedLookups: false);

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net;
 using Xunit;
 
 namespace QuavoDor.Tests
@@ -88,6 +89,12 @@ namespace QuavoDor.Tests
             app.Phone.Type("EntryRequestNumber", "700101");
             Assert.Equal("TDM Result: The result is not ready yet. Please try again later.", Alert("BtnSubmit"));
             Assert.Empty(app.Phone.Notices);
+
+            // No message at all: the status is shown.
+            using (new FailingServer(HttpStatusCode.NotFound, ""))
+            {
+                Assert.Equal("TDM Result: Not Found", Alert("BtnSubmit"));
+            }
         }
 
         // PCC/job/level 1/1/1 offers programme 1 only; the mobile number is filled from the sign-in.
@@ -139,6 +146,22 @@ namespace QuavoDor.Tests
             Assert.Equal(1, Count(Required));
             app.Phone.Type("EntryReferenceNumber", "TD-7");
             Assert.Equal("An error occurred: The suggested start must not be after the suggested end.", Alert("BtnSubmit"));
+        }
+
+        [Fact]
+        public void TrainingRegistrationShowsTheStatusOfAServerErrorPage()
+        {
+            Open("training_registration.png");
+            FillRegistration("2012345670", 10, 40);
+            app.Phone.Toggle("SwitchAcademicAffairs");
+            using (new FailingServer(HttpStatusCode.InternalServerError, FailingServer.ErrorPage))
+            {
+                Assert.Equal("An error occurred: Internal Server Error", Alert("BtnSubmit"));
+                app.Phone.Pick("PickerExperienceLevel", "2");
+                var alert = app.Phone.Screen().Alerts.Single();
+                Assert.Equal("An error occurred: Internal Server Error", alert.Title + ": " + alert.Message);
+                app.Phone.Answer("Close");
+            }
         }
     }
 }

@@ -86,6 +86,13 @@ namespace QuavoDor.Tests
 
             Assert.Empty(OpenList());
             Assert.Equal("You have no appointments.", Shown());
+
+            app.Phone.Back();
+            using (new FailingServer(System.Net.HttpStatusCode.InternalServerError, FailingServer.ErrorPage))
+            {
+                OpenList();
+                Assert.Equal("Internal Server Error", Alert());
+            }
         }
     }
 

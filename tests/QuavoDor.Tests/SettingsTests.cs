@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Android.Webkit;
 using QuavoDor.Backend;
 using QuavoDor.Droid;
@@ -124,8 +123,6 @@ namespace QuavoDor.Tests
         {
             app.SignIn();
             app.Phone.Tap("6");
-            // A run whose first tap falls in second 0 of a minute never counts (SettingsPage.OnScreenTapped).
-            SpinWait.SpinUntil(() => DateTime.Now.Second > 0 && DateTime.Now.Second < 58);
             for (var tap = 0; tap < 7; tap++)
             {
                 app.Phone.Tap("outerStack");

@@ -37,6 +37,17 @@ namespace QuavoDor.Tests
         }
 
         [Fact]
+        public void NumberRulesFailOnTextTheyCannotRead()
+        {
+            Assert.True(new IsNotZeroOrEmptyRule<string>().Check("12"));
+            Assert.False(new IsNotZeroOrEmptyRule<string>().Check("0"));
+            Assert.False(new IsNotZeroOrEmptyRule<string>().Check("two"));
+            Assert.False(new IsNotZeroOrEmptyRule<string>().Check("99999999999"));
+            Assert.True(new NumbersOnlyRule<string>().Check("7"));
+            Assert.False(new NumbersOnlyRule<string>().Check(null));
+        }
+
+        [Fact]
         public void SaudiIdNeedsTenDigitsFirstOneOrTwoAndTheLuhnCheckDigit()
         {
             var checker = new ValidatableObject<string>();
