@@ -17,7 +17,7 @@ namespace QuavoDor.Tests
         readonly HttpListener listener = new HttpListener();
         readonly string baseUrl = Settings.BaseUrl;
 
-        public FailingServer(HttpStatusCode status, string body, string contentType = "text/html")
+        public FailingServer(HttpStatusCode status, string body)
         {
             var socket = new TcpListener(IPAddress.Loopback, 0);
             socket.Start();
@@ -41,7 +41,7 @@ namespace QuavoDor.Tests
                 }
                 var bytes = Encoding.UTF8.GetBytes(body);
                 context.Response.StatusCode = (int)status;
-                context.Response.ContentType = contentType;
+                context.Response.ContentType = "text/html";
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
             }
