@@ -64,7 +64,7 @@ namespace QuavoDor.Droid
                     // the start it fires, e.g. 30 for half an hour earlier.
                     reminderValues.Put(CalendarContract.Reminders.InterfaceConsts.Method, (int)RemindersMethod.Alert);
                     reminderValues.Put(CalendarContract.Reminders.InterfaceConsts.Minutes, calendarEvent.RemindMeInMinutes);
-                    var reminderUri = resolver.Insert(CalendarContract.Reminders.ContentUri, reminderValues);
+                    resolver.Insert(CalendarContract.Reminders.ContentUri, reminderValues);
 
                     #endregion
 
@@ -234,17 +234,17 @@ namespace QuavoDor.Droid
         /// Builds the instant in the device's default time zone, not in the event's Timezone field.
         /// Month is 1-based here and converted to Java's 0-based month, e.g. March (3) becomes 2.
         /// </summary>
-        long GetDateTimeMS(int year, int month, int day, int hour, int min)
+        long GetDateTimeMS(int year, int month, int day, int hour, int minute)
         {
 
-            Java.Util.Calendar cc = Java.Util.Calendar.GetInstance(Java.Util.TimeZone.Default);
+            Java.Util.Calendar calendar = Java.Util.Calendar.GetInstance(Java.Util.TimeZone.Default);
 
-            cc.Set(CalendarField.DayOfMonth, day);
-            cc.Set(CalendarField.HourOfDay, hour);
-            cc.Set(CalendarField.Minute, min);
-            cc.Set(CalendarField.Month, month - 1);
-            cc.Set(CalendarField.Year, year);
-            return cc.TimeInMillis;
+            calendar.Set(CalendarField.DayOfMonth, day);
+            calendar.Set(CalendarField.HourOfDay, hour);
+            calendar.Set(CalendarField.Minute, minute);
+            calendar.Set(CalendarField.Month, month - 1);
+            calendar.Set(CalendarField.Year, year);
+            return calendar.TimeInMillis;
         }
     }
 }

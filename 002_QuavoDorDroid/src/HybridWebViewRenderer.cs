@@ -105,7 +105,7 @@ dayOfWeek: [""الأحد"", ""الأتنين"", ""الثلاثاء"", ""الأر
             {
                 
                 Control.RemoveJavascriptInterface("jsBridge");
-                ((HybridWebView)e.OldElement).Cleanup();
+                e.OldElement.Cleanup();
             }
             if (e.NewElement != null)
             {

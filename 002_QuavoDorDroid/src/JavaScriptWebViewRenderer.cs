@@ -61,7 +61,7 @@ namespace QuavoDor.Droid
             Control.Settings.JavaScriptEnabled = true;
             Control.Settings.MinimumFontSize = 0;
             // Wide viewport is only turned on below API 21.
-            if ((int)global::Android.OS.Build.VERSION.SdkInt < 21)
+            if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.Lollipop)
                 Control.Settings.UseWideViewPort = true;
         }
 

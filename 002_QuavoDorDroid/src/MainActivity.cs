@@ -53,7 +53,7 @@ namespace QuavoDor.Droid
 
             GrialKit.NotifyConfigurationChanged(newConfig);
 
-            if ((int)global::Android.OS.Build.VERSION.SdkInt <= 19)
+            if (global::Android.OS.Build.VERSION.SdkInt <= global::Android.OS.BuildVersionCodes.Kitkat)
             {
                 // Works around an issue with base .net framework in API 19 which allows incorrect locales to be returned
                 if (!_locale.Equals(newConfig.Locale))
