@@ -43,15 +43,7 @@ namespace QuavoDor
     /// <summary>
     /// ID number types, as the server's lookup IDs.
     /// </summary>
-    public enum BooleanLookups
-    {
-        National = 530,
-        Iqama = 1045,
-        NationalGCC = 30042,
-        Passport = 683
-    }
-
-    public enum enIDNumber
+    public enum IDType
     {
         NationalID = 530,
         Iqama = 1045,

@@ -129,9 +129,9 @@ namespace QuavoDor
 		{
 			try
 			{
-				// Only entries whose StatusID equals 1293 are removed from the device calendar.
+				// Only cancelled entries are removed from the device calendar.
 				// The query is lazy and is evaluated by Any and again by the loop.
-				var cancelledAppointments = AppointmentDetailsList.Where(x => x.StatusID == 1293);
+				var cancelledAppointments = AppointmentDetailsList.Where(x => x.StatusID == (int)AppointmentStatus.Cancelled);
 
 				if (cancelledAppointments.Any())
 				{

@@ -46,7 +46,7 @@ namespace QuavoDor
             // leaves the previous rules and Entry behaviors as they were.
             switch(viewModel.SelectedIDNumberType.Value.ID)
             {
-                case (int)BooleanLookups.National:
+                case (int)IDType.NationalID:
                     // Clearing first stops rules from an earlier ID type from staying active
                     // alongside the new ones.
                     viewModel.IDNumber.Validations.Clear();
@@ -57,7 +57,7 @@ namespace QuavoDor
                     viewModel.IDNumber.Validations.Add(new NationalIDRule<string> { ValidationMessage = AppResources.StringNationalIDFieldValidation });
                     EntryIDNumber.Behaviors.Add(new EntryLengthValidatorBehavior { MaxLength = 10 });
                     break;
-                case (int)BooleanLookups.Iqama:
+                case (int)IDType.Iqama:
                     viewModel.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     viewModel.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });
@@ -66,13 +66,13 @@ namespace QuavoDor
                     break;
                 // GCC and passport numbers get no length behavior. The Clear above is the only
                 // thing that lifts a cap left by an earlier type.
-                case (int)BooleanLookups.NationalGCC:
+                case (int)IDType.GccId:
                     viewModel.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     viewModel.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });
                     viewModel.IDNumber.Validations.Add(new GCCCitizenIDRule<string> { ValidationMessage = AppResources.StringInputValueIncorrectFormat });
                     break;
-                case (int)BooleanLookups.Passport:
+                case (int)IDType.Passport:
                     viewModel.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     viewModel.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });

@@ -160,10 +160,10 @@ namespace QuavoDor
                     if (viewModel.SelectedAppointmentService.Value != null)
                     {
                         viewModel.AppointmentTypeID = viewModel.SelectedAppointmentService.Value.ID;
-                        // Only the service with ID 1 offers the for-me-or-others choice. It is
-                        // reset to the first entry each time, and that reset raises the picker's
+                        // Only the personal employment test offers the for-me-or-others choice. It
+                        // is reset to the first entry each time, and that reset raises the picker's
                         // own handler.
-                        if (viewModel.SelectedAppointmentService.Value.ID == 1)
+                        if (viewModel.SelectedAppointmentService.Value.ID == (int)AppointmentTypes.PersonalEmploymentTest)
                         {
                             PickerForMeOrOthers.IsVisible = true;
                             PickerForMeOrOthers.SelectedIndex = 0;
@@ -196,9 +196,10 @@ namespace QuavoDor
                     if(PickerForMeOrOthers.SelectedIndex == 1)// For Someone
                     {
                         // Choosing the second entry books on someone else's behalf and switches
-                        // the type to 2. Choosing the first restores the type of the selected
-                        // service, so the selected service must not be null here.
-                        viewModel.AppointmentTypeID = 2;
+                        // the type to the company employment test. Choosing the first restores the
+                        // type of the selected service, so the selected service must not be null
+                        // here.
+                        viewModel.AppointmentTypeID = (int)AppointmentTypes.CompanyEmploymentTest;
                         viewModel.CheckIndividualOrCompany();
                     }
                     else
@@ -311,7 +312,7 @@ namespace QuavoDor
                 {
                     // Both ID types are checked with the same check and differ only in the message
                     // shown. Any other ID type goes on without this check.
-                    if (viewModel.SelectedIDNumberType.Value.ID == 530)
+                    if (viewModel.SelectedIDNumberType.Value.ID == (int)IDType.NationalID)
                     {
                         bool isValidID = viewModel.IsValidSaudiID(viewModel.IDNumber.Value);
                         if (!isValidID)
@@ -320,7 +321,7 @@ namespace QuavoDor
                             return;
                         }
                     }
-                    else if (viewModel.SelectedIDNumberType.Value.ID == 1045)
+                    else if (viewModel.SelectedIDNumberType.Value.ID == (int)IDType.Iqama)
                     {
                         bool isValidID = viewModel.IsValidSaudiID(viewModel.IDNumber.Value);
                         if (!isValidID)

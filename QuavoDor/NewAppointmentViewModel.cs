@@ -730,10 +730,10 @@ namespace QuavoDor
                 // when offline.
                 if (UISettings.LookupsList != null && UISettings.LookupsList.AppointmentTypes != null && UISettings.LookupsList.AppointmentTypes.Any())
                 {
-                    // Type 2 is always left out of the service list, in both the cache and the
-                    // service path. The cache path returns straight away, and IsLoading is not
+                    // The company employment test is always left out of the service list, in both
+                    // the cache and the service path. The cache path returns straight away, and IsLoading is not
                     // touched.
-                    AppointmentServices = UISettings.LookupsList.AppointmentTypes.Where(x => x.CategoryID == appointmentCategoryID && x.ID != 2).ToList();
+                    AppointmentServices = UISettings.LookupsList.AppointmentTypes.Where(x => x.CategoryID == appointmentCategoryID && x.ID != (int)AppointmentTypes.CompanyEmploymentTest).ToList();
                     return;
                 }
                 else
@@ -756,9 +756,9 @@ namespace QuavoDor
                     var result = await service.GetAppointmentTypes();
                     if (result.IsSuccess)
                     {
-                        // The same filter as the cache path: matching CategoryID, and never type
-                        // 2.
-                        AppointmentServices = result.Data.Where(x => x.CategoryID == appointmentCategoryID && x.ID != 2).ToList();
+                        // The same filter as the cache path: matching CategoryID, and never the
+                        // company employment test.
+                        AppointmentServices = result.Data.Where(x => x.CategoryID == appointmentCategoryID && x.ID != (int)AppointmentTypes.CompanyEmploymentTest).ToList();
                     }
                     else
                     {
@@ -832,11 +832,11 @@ namespace QuavoDor
             if (SelectedAppointmentService.Value == null)
                 return;
 
-            // Types 2 and 4 mark a company booking and every other type an individual one. The
-            // check reads AppointmentTypeID, so that property must already be set for the selected
-            // service before this is called.
-            if (AppointmentTypeID == 2
-                || AppointmentTypeID == 4)
+            // The company employment test and the company mobile lab visit mark a company booking
+            // and every other type an individual one. The check reads AppointmentTypeID, so that
+            // property must already be set for the selected service before this is called.
+            if (AppointmentTypeID == (int)AppointmentTypes.CompanyEmploymentTest
+                || AppointmentTypeID == (int)AppointmentTypes.CompanyMobileLabVisit)
                 IsIndividual = false;
             else
                 IsIndividual = true;
@@ -851,16 +851,17 @@ namespace QuavoDor
             // This reads the view model passed in, not this instance. Callers normally pass the
             // screen's own view model.
             int NumberOfTests = viewModel.NumberOfTests.Value;
-            // Only type 2 keeps the entered number of tests; every other selected type sends 1.
-            // With no service selected the entered value is sent unchanged, e.g.
-            // NumberOfTests.Value 5 with type 4 becomes 1, and with type 2 stays 5.
-            if (viewModel.SelectedAppointmentService.Value != null && viewModel.AppointmentTypeID != 2)
+            // Only the company employment test keeps the entered number of tests; every other
+            // selected type sends 1. With no service selected the entered value is sent unchanged,
+            // e.g. NumberOfTests.Value 5 with the company mobile lab visit becomes 1, and with the
+            // company employment test stays 5.
+            if (viewModel.SelectedAppointmentService.Value != null && viewModel.AppointmentTypeID != (int)AppointmentTypes.CompanyEmploymentTest)
             {
                 NumberOfTests = 1;
             }
             NewAppointment newAppointmentRequest = new NewAppointment
             {
-                AppointmentChannelID = 1296,
+                AppointmentChannelID = (int)AppointmentChannel.Mobile,
                 AppointmentTypeID = viewModel.AppointmentTypeID,
                 AppointmentDateTime = viewModel.AppointmentDateTime.Value,
                 BusinessUnitID = viewModel.SelectedBusinessUnit.Value.BusinessUnitID,

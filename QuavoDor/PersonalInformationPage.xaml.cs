@@ -144,16 +144,16 @@ namespace QuavoDor
         {
             var VM = (PersonalInformationViewModel)this.BindingContext;
             // The rule set is rebuilt on every type change. Clearing both the validations and the
-            // entry behaviors first keeps rules from an earlier type from stacking up. An ID
-            // outside 683, 530, 1045 and 30042 leaves the previous type's rules in place.
-            if (VM.SelectedIDNumberType.Value.ID == 683) // Passport
+            // entry behaviors first keeps rules from an earlier type from stacking up. Any other
+            // type leaves the previous type's rules in place.
+            if (VM.SelectedIDNumberType.Value.ID == (int)IDType.Passport)
             {
                 VM.IDNumber.Validations.Clear();
                 EntryIDNumber.Behaviors.Clear();
                 VM.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });
                 VM.IDNumber.Validations.Add(new PassportRule<string> { ValidationMessage = AppResources.StringInputValueIncorrectFormat });
             }
-            else if (VM.SelectedIDNumberType.Value.ID == 530) // National ID
+            else if (VM.SelectedIDNumberType.Value.ID == (int)IDType.NationalID)
             {
                 VM.IDNumber.Validations.Clear();
                 EntryIDNumber.Behaviors.Clear();
@@ -163,7 +163,7 @@ namespace QuavoDor
                 // Passport and GCC have no typing cap.
                 EntryIDNumber.Behaviors.Add(new EntryLengthValidatorBehavior { MaxLength = 10 });
             }
-            else if (VM.SelectedIDNumberType.Value.ID == 1045) // Iqama
+            else if (VM.SelectedIDNumberType.Value.ID == (int)IDType.Iqama)
             {
                 VM.IDNumber.Validations.Clear();
                 EntryIDNumber.Behaviors.Clear();
@@ -171,7 +171,7 @@ namespace QuavoDor
                 VM.IDNumber.Validations.Add(new IqamaRule<string> { ValidationMessage = AppResources.StringIqamaFieldValidation });
                 EntryIDNumber.Behaviors.Add(new EntryLengthValidatorBehavior { MaxLength = 10 });
             }
-            else if (VM.SelectedIDNumberType.Value.ID == 30042) // GCC country
+            else if (VM.SelectedIDNumberType.Value.ID == (int)IDType.GccId)
             {
                 VM.IDNumber.Validations.Clear();
                 EntryIDNumber.Behaviors.Clear();
@@ -196,7 +196,7 @@ namespace QuavoDor
             {
                 if (Validate())
                 {
-                    if (VM.SelectedIDNumberType.Value.ID == 530) // National ID
+                    if (VM.SelectedIDNumberType.Value.ID == (int)IDType.NationalID)
                     {
                         if (!VM.IsValidSaudiID(VM.IDNumber.Value))
                         {
@@ -204,7 +204,7 @@ namespace QuavoDor
                             return;
                         }
                     }
-                    else if (VM.SelectedIDNumberType.Value.ID == 1045) // Iqama
+                    else if (VM.SelectedIDNumberType.Value.ID == (int)IDType.Iqama)
                     {
                         if (!VM.IsValidSaudiID(VM.IDNumber.Value))
                         {

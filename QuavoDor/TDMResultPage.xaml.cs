@@ -114,7 +114,7 @@ namespace QuavoDor {
                 {
                     // National ID and Iqama numbers get an extra IsValidSaudiID check after rule
                     // validation. Other types go straight to the connectivity check.
-                    if (viewModel.SelectedIDNumberType.Value.ID == (int)enIDNumber.NationalID)
+                    if (viewModel.SelectedIDNumberType.Value.ID == (int)IDType.NationalID)
                     {
                         if (!viewModel.IsValidSaudiID(viewModel.IDNumber.Value))
                         {
@@ -122,7 +122,7 @@ namespace QuavoDor {
                             return;
                         }
                     }
-                    else if(viewModel.SelectedIDNumberType.Value.ID == (int)enIDNumber.Iqama)
+                    else if(viewModel.SelectedIDNumberType.Value.ID == (int)IDType.Iqama)
                     {
                         if (!viewModel.IsValidSaudiID(viewModel.IDNumber.Value))
                         {
@@ -222,27 +222,27 @@ namespace QuavoDor {
             // to 10 characters. An unlisted type keeps whatever rules were set before.
             switch (vm.SelectedIDNumberType.Value.ID)
             {
-                case (int)enIDNumber.GccId:
+                case (int)IDType.GccId:
                     vm.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     vm.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string>() { ValidationMessage = Resx.AppResources.StringRequiredField });
                     vm.IDNumber.Validations.Add(new GCCCitizenIDRule<string>() { ValidationMessage = Resx.AppResources.StringInputValueIncorrectFormat });
                     break;
-                case (int)enIDNumber.NationalID:
+                case (int)IDType.NationalID:
                     vm.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     vm.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string>() { ValidationMessage = Resx.AppResources.StringRequiredField });
                     vm.IDNumber.Validations.Add(new NationalIDRule<string>() { ValidationMessage = Resx.AppResources.StringNationalIDFieldValidation });
                     EntryIDNumber.Behaviors.Add(new EntryLengthValidatorBehavior { MaxLength = 10 });
                     break;
-                case (int)enIDNumber.Iqama:
+                case (int)IDType.Iqama:
                     vm.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     vm.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string>() { ValidationMessage = Resx.AppResources.StringRequiredField });
                     vm.IDNumber.Validations.Add(new IqamaRule<string>() { ValidationMessage = Resx.AppResources.StringIqamaFieldValidation });
                     EntryIDNumber.Behaviors.Add(new EntryLengthValidatorBehavior { MaxLength = 10 });
                     break;
-                case (int)enIDNumber.Passport:
+                case (int)IDType.Passport:
                     vm.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     vm.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string>() { ValidationMessage = Resx.AppResources.StringRequiredField });

@@ -288,7 +288,7 @@ namespace QuavoDor
                     // For a national ID or an iqama, the number is checked again here with the
                     // view model's own ID check. This runs on top of the field rules, and a
                     // different message is shown for each type.
-                    if (viewModel.SelectedIDNumberType.Value.ID == 530)
+                    if (viewModel.SelectedIDNumberType.Value.ID == (int)IDType.NationalID)
                     {
                         if(!viewModel.IsValidSaudiID(viewModel.IDNumber.Value))
                         {
@@ -296,7 +296,7 @@ namespace QuavoDor
                             return;
                         }
                     }
-                    else if (viewModel.SelectedIDNumberType.Value.ID == 1045 && !viewModel.IsValidSaudiID(viewModel.IDNumber.Value))
+                    else if (viewModel.SelectedIDNumberType.Value.ID == (int)IDType.Iqama && !viewModel.IsValidSaudiID(viewModel.IDNumber.Value))
                     {
                         await DisplayAlert(AppResources.DashboardTrainingRegistration, AppResources.MessageIqamaValidation, AppResources.ButtonClose);
                         return;
@@ -380,37 +380,36 @@ namespace QuavoDor
         /// <summary>
         /// Each recognised type first clears both the field rules and the entry behaviors, so the
         /// rules from a previously chosen type never stack with the new ones. National ID and iqama
-        /// also cap input at 10 characters, while passport and 30042 have no length cap. Any other
+        /// also cap input at 10 characters, while passport and GCC ID have no length cap. Any other
         /// type id leaves the previous rules in place.
         /// </summary>
         private void AddIDNumberValidations()
         {
             TrainingRegistrationViewModel viewModel = (TrainingRegistrationViewModel)BindingContext;
-            //683 reference passport, 530 reference national ID, 1045 reference iqama.
             switch (viewModel.SelectedIDNumberType.Value.ID)
             {
-                case 530:
+                case (int)IDType.NationalID:
                     viewModel.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     viewModel.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });
                     viewModel.IDNumber.Validations.Add(new NationalIDRule<string> { ValidationMessage = AppResources.StringNationalIDFieldValidation });
                     EntryIDNumber.Behaviors.Add(new EntryLengthValidatorBehavior { MaxLength = 10 });
                     break;
-                case 1045:
+                case (int)IDType.Iqama:
                     viewModel.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     viewModel.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });
                     viewModel.IDNumber.Validations.Add(new IqamaRule<string> { ValidationMessage = AppResources.StringIqamaFieldValidation });
                     EntryIDNumber.Behaviors.Add(new EntryLengthValidatorBehavior { MaxLength = 10 });
                     break;
-                case 683:
+                case (int)IDType.Passport:
                     viewModel.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     viewModel.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });
                     viewModel.IDNumber.Validations.Add(new PassportRule<string> { ValidationMessage = AppResources.StringInputValueIncorrectFormat});
                     break;
 
-                case 30042:
+                case (int)IDType.GccId:
                     viewModel.IDNumber.Validations.Clear();
                     EntryIDNumber.Behaviors.Clear();
                     viewModel.IDNumber.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = AppResources.StringRequiredField });
