@@ -79,7 +79,7 @@ namespace QuavoDor
             {
                 var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
                 var otpValidationUrl = GetOTPValidationServiceUrl();
-                var responseMessage = await client.PostAsync(GetOTPValidationServiceUrl(), content);
+                var responseMessage = await client.PostAsync(otpValidationUrl, content);
                 if (responseMessage.IsSuccessStatusCode)
                 {
                     apiResponse.IsSuccess = true;

@@ -111,8 +111,6 @@ namespace QuavoDor
              
                         await Navigation.PushAsync (new AuthenticationPage (transactionID, mobileNumber));
                     }else{
-                        var errormessage = response.ErrorMessage;
-
                         await DisplayAlert (AppResources.ErrorMessage, AppResources.ErrorMessageService , AppResources.ButtonClose);
                     }
                 } 

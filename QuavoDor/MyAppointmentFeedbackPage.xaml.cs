@@ -31,11 +31,11 @@ namespace QuavoDor
         {
             base.OnAppearing();
 
-            DateTime sessionExpiryDateOnMemory;
-            var validForDate = DateTime.TryParse(Settings.SessionExpiryDate, out sessionExpiryDateOnMemory);
+            DateTime sessionExpiryDate;
+            var sessionExpiryDateParsed = DateTime.TryParse(Settings.SessionExpiryDate, out sessionExpiryDate);
             // A missing session id always forces sign-in; an unparsable expiry date counts as not
             // expired.
-            if (string.IsNullOrEmpty(Settings.SessionId) || (validForDate && DateTime.Now > sessionExpiryDateOnMemory))
+            if (string.IsNullOrEmpty(Settings.SessionId) || (sessionExpiryDateParsed && DateTime.Now > sessionExpiryDate))
             {
                 // Both settings are cleared before leaving so a later page does not reuse the
                 // stale session.

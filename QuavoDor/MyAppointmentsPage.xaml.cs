@@ -24,10 +24,10 @@ namespace QuavoDor
 
             // An expiry that does not parse skips the time check, so then only an empty session id
             // forces sign-in.
-            var isSessionValid = DateTime.TryParse(Settings.SessionExpiryDate, out var sessionExpiryDate);
+            var sessionExpiryDateParsed = DateTime.TryParse(Settings.SessionExpiryDate, out var sessionExpiryDate);
 
             // Verify if the session id is empty or if the session in the current device has expired
-            if (string.IsNullOrEmpty(Settings.SessionId) || (isSessionValid && DateTime.Now > sessionExpiryDate))
+            if (string.IsNullOrEmpty(Settings.SessionId) || (sessionExpiryDateParsed && DateTime.Now > sessionExpiryDate))
             {
                 Settings.SessionId = string.Empty;
                 Settings.SessionExpiryDate = string.Empty;

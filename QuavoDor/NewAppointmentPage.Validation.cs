@@ -130,7 +130,7 @@ namespace QuavoDor
             // Every check runs before the results are combined, so each invalid field gets its own
             // message. Folding the calls into one && chain would stop at the first failure and
             // hide the later errors.
-            bool idTypeIdNumberValidator = ValidateIDTypeAndIDNumer();
+            bool idTypeIdNumberValidator = ValidateIDTypeAndIDNumber();
             bool firstNameValidator = ValidateFirstName();
             bool fourthNameValidator = ValidateFourthName();
             bool mobileNumberValidator = ValidateMobileNumber();
@@ -149,7 +149,7 @@ namespace QuavoDor
         /// The ID number is checked only once the type is valid, because its rules depend on the
         /// type. If no type is chosen, this returns false and shows no error on the ID number.
         /// </summary>
-        private bool ValidateIDTypeAndIDNumer()
+        private bool ValidateIDTypeAndIDNumber()
         {
             bool idTypeValidator = ((NewAppointmentViewModel)BindingContext).SelectedIDNumberType.Validate();
 

@@ -42,7 +42,6 @@ namespace QuavoDor
             base.OnAppearing();
             try
             {
-                string sessionId = Settings.SessionExpiryDate;
                 var viewModel = (NewAppointmentViewModel)BindingContext;
 
                 DateTime expiryDate;
@@ -237,7 +236,7 @@ namespace QuavoDor
                 // The ID number can only be validated against a chosen ID type, so typing before a
                 // type is picked is not validated.
                 if (PickerIDType.SelectedIndex > -1)
-                    ValidateIDTypeAndIDNumer();
+                    ValidateIDTypeAndIDNumber();
             });
 
             EntryIDNumber.TextChanged += _EntryIDNumberHandler;
@@ -314,8 +313,7 @@ namespace QuavoDor
                     // shown. Any other ID type goes on without this check.
                     if (viewModel.SelectedIDNumberType.Value.ID == (int)IDType.NationalID)
                     {
-                        bool isValidID = viewModel.IsValidSaudiID(viewModel.IDNumber.Value);
-                        if (!isValidID)
+                        if (!viewModel.IsValidSaudiID(viewModel.IDNumber.Value))
                         {
                             await DisplayAlert(AppResources.DashboardNewAppointment, AppResources.MessageIDValidation, AppResources.ButtonClose);
                             return;
@@ -323,8 +321,7 @@ namespace QuavoDor
                     }
                     else if (viewModel.SelectedIDNumberType.Value.ID == (int)IDType.Iqama)
                     {
-                        bool isValidID = viewModel.IsValidSaudiID(viewModel.IDNumber.Value);
-                        if (!isValidID)
+                        if (!viewModel.IsValidSaudiID(viewModel.IDNumber.Value))
                         {
                             await DisplayAlert(AppResources.DashboardNewAppointment, AppResources.MessageIqamaValidation, AppResources.ButtonClose);
                             return;
@@ -437,11 +434,11 @@ namespace QuavoDor
         {
             var viewModel = (NewAppointmentViewModel)BindingContext;
             viewModel.LoadReminderSlotList();
-            DateTime datetime1 = DateTime.Now;
-            DateTime datetime2 = viewModel.AppointmentDateTime.Value;
+            DateTime now = DateTime.Now;
+            DateTime appointmentDateTime = viewModel.AppointmentDateTime.Value;
             // Negative when the appointment time is already past or was never set, and then every
             // slot with a positive value is removed.
-            TimeSpan interval = datetime2.Subtract(datetime1);
+            TimeSpan interval = appointmentDateTime.Subtract(now);
 
             List<ReminderSlot> items = viewModel.ReminderSlotList;
 

@@ -900,11 +900,10 @@ namespace QuavoDor
         {
             // The order here is the order shown to the user: the "for me" choice comes first and
             // "for others" second.
-            List<string> forMeOrOthersList = new List<string>() {
+            ForMeOrOthersList = new List<string>() {
                 AppResources.StringForMe,
                 AppResources.StringForOthers
             };
-            ForMeOrOthersList = forMeOrOthersList;
         }
 
         /// <summary>
@@ -914,7 +913,7 @@ namespace QuavoDor
         {
             // Value is the reminder lead time in minutes before the appointment, from 0 up to
             // 1440, which is one day. Items are listed in increasing order.
-            List<ReminderSlot> reminderSlotList = new List<ReminderSlot>()
+            ReminderSlotList = new List<ReminderSlot>()
             {
                 new ReminderSlot(){Name=AppResources.StringReminderOnTime,Value=0},
                 new ReminderSlot(){Name=AppResources.StringReminderFifteen,Value=15},
@@ -924,7 +923,6 @@ namespace QuavoDor
                 new ReminderSlot(){Name=AppResources.StringReminderTwoHours,Value=120},  // 120 min = 2 hours
                 new ReminderSlot(){Name=AppResources.StringReminderDay,Value=1440} // 1440 Min = 24 Hours = one Day
             };
-            ReminderSlotList = reminderSlotList;
         }
 
         #endregion

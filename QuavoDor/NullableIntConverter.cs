@@ -14,13 +14,13 @@ namespace QuavoDor
         {
             var nullableInt = value as int?;
 
-            var setStr = string.Empty;
+            var text = string.Empty;
             if (nullableInt.HasValue)
             {
-                setStr = nullableInt.Value.ToString();
+                text = nullableInt.Value.ToString();
             }
 
-            return setStr;
+            return text;
         }
 
         /// <summary>
@@ -29,15 +29,15 @@ namespace QuavoDor
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var setStr = value as string;
-            int setInt;
-            int? getInt = null;
-            if (int.TryParse(setStr, out setInt))
+            var text = value as string;
+            int number;
+            int? nullableInt = null;
+            if (int.TryParse(text, out number))
             {
-                getInt = setInt;
+                nullableInt = number;
             }
 
-            return getInt;
+            return nullableInt;
         }
     }
 }

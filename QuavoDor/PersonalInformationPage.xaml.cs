@@ -78,7 +78,7 @@ namespace QuavoDor
                 // not validate it.
                 if (PickerIDType.SelectedIndex > -1)
                 {
-                    ValidateIDTypeAndIDNumer();
+                    ValidateIDTypeAndIDNumber();
                 }
             };
 
@@ -262,7 +262,7 @@ namespace QuavoDor
         {
             // Each check is run into its own variable rather than joined with &&, so every field
             // shows its error at once instead of stopping at the first failure.
-            var isValidIDTypeAndIDNumber = ValidateIDTypeAndIDNumer();
+            var isValidIDTypeAndIDNumber = ValidateIDTypeAndIDNumber();
             var isValidFirst = ValidateFirstName();
             var isValidFourth = ValidateFourthName();
             var isValidMobile = ValidateMobileNumber();
@@ -284,7 +284,7 @@ namespace QuavoDor
         /// Call ValidationRule.Validate function
         /// </summary>
         /// <returns></returns>
-        private bool ValidateIDTypeAndIDNumer()
+        private bool ValidateIDTypeAndIDNumber()
         {
             var VM = (PersonalInformationViewModel)this.BindingContext;
             // When no ID type is chosen, the ID number is not checked, since its rules depend on

@@ -70,16 +70,14 @@ namespace QuavoDor
                 var response = await _service.GetRequestStatus(requestNumber);
                 if (response.IsSuccess)
                 {
-                    var requestStatus = response.Data;
                     await DisplayAlert(
                         AppResources.DashboardRequestStatus,
-                        string.Format(AppResources.MessageRequestStatus, requestNumber, requestStatus),
+                        string.Format(AppResources.MessageRequestStatus, requestNumber, response.Data),
                         AppResources.ButtonClose);
                 }
                 else
                 {
-                    var errorMessage = response.ErrorMessage;
-                    await DisplayAlert(AppResources.DashboardRequestStatus, errorMessage,
+                    await DisplayAlert(AppResources.DashboardRequestStatus, response.ErrorMessage,
                         AppResources.ButtonClose);
                 }
             }

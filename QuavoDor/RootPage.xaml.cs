@@ -41,7 +41,7 @@ namespace QuavoDor
 				// The ContinueWith continuation can run off the UI thread, so
 				// InitializeMasterDetail is routed through NavigationService.
 				await Task.Delay(500).ContinueWith((t) => {
-					return NavigationService.BeginInvokeOnMainThreadAsync(new Action(InitializeMasterDetail));
+					return NavigationService.BeginInvokeOnMainThreadAsync(InitializeMasterDetail);
 				});
 			}
 		}

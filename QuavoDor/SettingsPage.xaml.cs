@@ -31,17 +31,17 @@ namespace QuavoDor
                 var languages = new List<string> { AppResources.LanguageEn, AppResources.LanguageAr };
 
                 PickerLanguage.ItemsSource = languages;
-                var value = Settings.Language;
+                var language = Settings.Language;
                 EntryBaseUrl.Text = Settings.BaseUrl;
                 EntryBaseCalendarUrl.Text = Settings.BaseCalendarUrl;
 
                 // Setting SelectedIndex here can raise SelectedIndexChanged, which applies the
                 // stored culture again. An unknown stored code leaves the picker unselected.
-                if (!string.IsNullOrEmpty(value))
+                if (!string.IsNullOrEmpty(language))
                 {
-                    if (value == "en-US")
+                    if (language == "en-US")
                         PickerLanguage.SelectedIndex = 0;
-                    else if (value == "ar-EG")
+                    else if (language == "ar-EG")
                         PickerLanguage.SelectedIndex = 1;
                 }
 
@@ -67,8 +67,6 @@ namespace QuavoDor
         {
             var picker = (Picker)sender;
             int selectedIndex = picker.SelectedIndex;
-
-            BaseViewModel baseViewModel = new BaseViewModel();
 
             // The indices follow the order of the languages list in OnAppearing: 0 is English, 1
             // is Arabic.
@@ -98,8 +96,7 @@ namespace QuavoDor
             {
                 // The stack is copied first so pages can be removed while the loop runs. Only
                 // DashboardPage and SettingsPage instances are kept.
-                var pageToRemove = Navigation.NavigationStack.ToList();
-                foreach (var page in pageToRemove)
+                foreach (var page in Navigation.NavigationStack.ToList())
                 {
                     if (!(page is DashboardPage) && !(page is SettingsPage))
                         Navigation.RemovePage(page);

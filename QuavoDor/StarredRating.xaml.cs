@@ -12,12 +12,9 @@ namespace QuavoDor
 			// Builds the five star grids from the XAML; it must run before anything touches them.
 			InitializeComponent ();
 
-			foreach(Behavior b in new Behavior[] { starOne, starTwo, starThree, starFour, starFive })
+			foreach (var star in new[] { starOne, starTwo, starThree, starFour, starFive })
 			{
-				if (b is StarBehavior)
-				{
-					(b as StarBehavior).GroupName = StarsGroupName;
-				}
+				star.GroupName = StarsGroupName;
 			}
 		}
 

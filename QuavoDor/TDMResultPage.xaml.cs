@@ -21,10 +21,10 @@ namespace QuavoDor {
             base.OnAppearing();
             try
             {
-                // An expiry that does not parse, such as an empty one, leaves checkDate false. In
-                // that case only a missing SessionId ends the session.
-                bool checkDate = DateTime.TryParse(Settings.SessionExpiryDate, out DateTime sessionDateTime);
-                if (string.IsNullOrEmpty(Settings.SessionId) || (checkDate && DateTime.Now > sessionDateTime))
+                // An expiry that does not parse, such as an empty one, leaves sessionExpiryDateParsed
+                // false. In that case only a missing SessionId ends the session.
+                bool sessionExpiryDateParsed = DateTime.TryParse(Settings.SessionExpiryDate, out DateTime sessionExpiryDate);
+                if (string.IsNullOrEmpty(Settings.SessionId) || (sessionExpiryDateParsed && DateTime.Now > sessionExpiryDate))
                 {
                     // Both values are cleared so later checks also see no session until new ones
                     // are stored.
@@ -83,7 +83,7 @@ namespace QuavoDor {
                 // that is not validated.
                 if(PickerIDType.SelectedIndex > -1)
                 {
-                    ValidateIDTypeAndIDNumer();
+                    ValidateIDTypeAndIDNumber();
                 }
             };
 
@@ -182,7 +182,7 @@ namespace QuavoDor {
             // Both checks run before being combined, so every field's error label updates in one
             // tap. Writing them as one && expression would stop at the first failure and leave the
             // request number unchecked.
-            bool isValidType = ValidateIDTypeAndIDNumer();
+            bool isValidType = ValidateIDTypeAndIDNumber();
             bool isValidRequestNumber = ValidateRequestNumber();
             return isValidType && isValidRequestNumber;
         }
@@ -192,7 +192,7 @@ namespace QuavoDor {
             return (BindingContext as TDMResultViewModel).SelectedIDNumberType.Validate();
         }
 
-        private bool ValidateIDTypeAndIDNumer()
+        private bool ValidateIDTypeAndIDNumber()
         {
             // The ID number is checked only once a type is valid. Without a type its rules are not
             // set, and its error label is left as it was.

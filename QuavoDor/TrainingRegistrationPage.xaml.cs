@@ -156,12 +156,11 @@ namespace QuavoDor
             {
                 try
                 {
-                    int? Id = viewModel.SelectedExperienceLevel.Value?.ID;
+                    int? ExperienceLevelId = viewModel.SelectedExperienceLevel.Value?.ID;
                     int? JobTitleId = viewModel.SelectedJobTitle.Value?.ID;
-                    if (Id != null && JobTitleId != null)
+                    if (ExperienceLevelId != null && JobTitleId != null)
                     {
-                        // Id here is the experience level id, not the training center id.
-                        viewModel.LoadTrainingPrograms((int)JobTitleId, (int)Id, viewModel.SelectedPCC.Value.ID);
+                        viewModel.LoadTrainingPrograms((int)JobTitleId, (int)ExperienceLevelId, viewModel.SelectedPCC.Value.ID);
                         PickerTrainingProgram.IsEnabled = true;
                     }
                     ValidatePCC();
@@ -343,12 +342,11 @@ namespace QuavoDor
         /// </summary>
         private bool Validate()
         {
-            TrainingRegistrationViewModel viewModel = (TrainingRegistrationViewModel)BindingContext;
             bool isTraineeInformationValid = ValidateTraineeInformation();
-            bool isTrainingProgramInformationValie = ValidateTrainingProgramInformation();
+            bool isTrainingProgramInformationValid = ValidateTrainingProgramInformation();
             bool isPCCValid = ValidatePCC();
             bool isReferenceNumberValid = ValidateReferenceNumber();
-            return isTraineeInformationValid && isTrainingProgramInformationValie && isPCCValid && isReferenceNumberValid;
+            return isTraineeInformationValid && isTrainingProgramInformationValid && isPCCValid && isReferenceNumberValid;
         }
 
         private void AddValidations()
@@ -476,9 +474,9 @@ namespace QuavoDor
         private bool ValidateTrainingProgramInformation()
         {
             bool isJobTitleValid = ValidateJobTitle();
-            bool isExeperienceLevelValid = ValidateExperienceLevel();
+            bool isExperienceLevelValid = ValidateExperienceLevel();
             bool isTrainingProgramValid = ValidateTrainingProgram();
-            return isJobTitleValid && isExeperienceLevelValid && isTrainingProgramValid;
+            return isJobTitleValid && isExperienceLevelValid && isTrainingProgramValid;
         }
 
         private bool ValidateJobTitle()

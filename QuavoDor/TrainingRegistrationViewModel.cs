@@ -53,7 +53,7 @@ namespace QuavoDor
 
         private DateTime _SuggestedTimeFrom;
 
-        private DateTime _SuggestedTimeeTo;
+        private DateTime _SuggestedTimeTo;
 
         private String _Notes;
 
@@ -321,8 +321,8 @@ namespace QuavoDor
         }
         public DateTime SuggestedTimeTo
         {
-            get { return _SuggestedTimeeTo; }
-            set { SetProperty(ref _SuggestedTimeeTo, value, "SuggestedTimeTo"); }
+            get { return _SuggestedTimeTo; }
+            set { SetProperty(ref _SuggestedTimeTo, value, "SuggestedTimeTo"); }
         }
         public String Notes
         {

@@ -91,8 +91,8 @@ namespace QuavoDor
         #region CachedData
         void LoadCachedData()
         {
-            var cachedData = new BaseViewModel();
-            cachedData.CacheLookups();
+            var baseViewModel = new BaseViewModel();
+            baseViewModel.CacheLookups();
         }
         #endregion
     }
