@@ -1,6 +1,8 @@
+using Xamarin.Forms;
+
 namespace QuavoDor
 {
-	public partial class GrialEnterpriseTheme : global::Xamarin.Forms.ResourceDictionary
+	public partial class GrialEnterpriseTheme : ResourceDictionary
 	{
 		public GrialEnterpriseTheme ()
 		{

@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace QuavoDor
 {
-	public partial class GrialLightTheme : global::Xamarin.Forms.ResourceDictionary
+	public partial class GrialLightTheme : ResourceDictionary
 	{
 		public GrialLightTheme()
 		{

@@ -1,12 +1,14 @@
 using System;
 using QuavoDor.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace QuavoDor {
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class TDMResultPage : global::Xamarin.Forms.ContentPage {
-        private global::System.EventHandler _PickerIDTypeHandler;
-        private global::System.EventHandler<global::Xamarin.Forms.TextChangedEventArgs> _EntryIDNumberHandler;
-        private global::System.EventHandler<global::Xamarin.Forms.TextChangedEventArgs> _EntryRequestNumberHandler;
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TDMResultPage : ContentPage {
+        private EventHandler _PickerIDTypeHandler;
+        private EventHandler<TextChangedEventArgs> _EntryIDNumberHandler;
+        private EventHandler<TextChangedEventArgs> _EntryRequestNumberHandler;
         
         public TDMResultPage() {
             InitializeComponent();
