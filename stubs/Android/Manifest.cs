@@ -1,4 +1,4 @@
-// Stands in for android.Manifest.permission: the permission names 002 checks and requests.
+// Stands in for android.Manifest.permission: the permission names QuavoDor.Droid checks and requests.
 namespace Android
 {
     public static class Manifest

@@ -1,5 +1,5 @@
-// Stands in for namespaces that 002's MainActivity and HybridWebViewRenderer import but use
-// nothing from: Android.Runtime, Android.Widget, Android.Graphics.Drawables (Mono.Android) and
+// Stands in for namespaces that QuavoDor.Droid's MainActivity and HybridWebViewRenderer import but
+// use nothing from: Android.Runtime, Android.Widget, Android.Graphics.Drawables (Mono.Android) and
 // Lottie.Forms.Droid (the Lottie animation package for Forms on Android). A namespace exists only
 // with a type in it, so each holds one empty internal class.
 namespace Android.Runtime

@@ -1,5 +1,5 @@
 // Stands in for Android.App.ActivityAttribute: what Xamarin.Android writes into the manifest's
-// <activity> element (002's Properties/AndroidManifest.xml carries the same values).
+// <activity> element (QuavoDor.Droid's Properties/AndroidManifest.xml carries the same values).
 using System;
 using Android.Content.PM;
 

@@ -1,5 +1,5 @@
 // Stands in for android.os.Build.VERSION: the phone runs Android 10 (API 29), the level of
-// Debian's aapt and framework resources used to build 002.
+// Debian's aapt and framework resources used to build QuavoDor.Droid.
 namespace Android.OS
 {
     public enum BuildVersionCodes

@@ -1,5 +1,5 @@
-// Stands in for the Mono.Android enums of android.content.pm used by 002: permission results and
-// the activity attribute's launch mode, handled configuration changes and orientation.
+// Stands in for the Mono.Android enums of android.content.pm used by QuavoDor.Droid: permission
+// results and the activity attribute's launch mode, handled configuration changes and orientation.
 using System;
 
 namespace Android.Content.PM
