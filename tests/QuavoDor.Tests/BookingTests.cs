@@ -9,7 +9,7 @@ using Xunit;
 
 namespace QuavoDor.Tests
 {
-    /// <summary>Job 5: a new appointment from the dashboard tile to the reminder in the phone's calendar.</summary>
+    /// <summary>A new appointment from the dashboard tile to the reminder in the phone's calendar.</summary>
     public class BookingTests : IClassFixture<AppFixture>
     {
         const string Required = "This field is required.";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace QuavoDor.Tests
 {
-    /// <summary>Jobs 8-10: request status, TDM result and training registration, signed in.</summary>
+    /// <summary>Request status, TDM result and training registration, signed in.</summary>
     public class InquiryTests : IClassFixture<AppFixture>
     {
         const string Required = "This field is required.";

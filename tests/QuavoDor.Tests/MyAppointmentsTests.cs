@@ -6,7 +6,7 @@ using Xunit;
 namespace QuavoDor.Tests
 {
     /// <summary>
-    /// Issue 8 (jobs 6-7): my appointments, details, cancel, rating and feedback statistics, from the
+    /// My appointments, details, cancel, rating and feedback statistics, from the
     /// phone. Each class gets a fresh phone and backend (the seeded appointments of 966500000001).
     /// </summary>
     public abstract class AppointmentsTest(AppFixture app) : IClassFixture<AppFixture>

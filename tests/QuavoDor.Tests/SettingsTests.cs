@@ -12,7 +12,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.Headless;
 using Xunit;
 
-// Job 11 (settings: language, personal information, developer panel) and job 13 (HybridWebView).
+// Settings (language, personal information, developer panel) and the HybridWebView date picker.
 namespace QuavoDor.Tests
 {
     public class LanguageTests : IClassFixture<AppFixture>
