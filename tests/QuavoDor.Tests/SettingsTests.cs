@@ -184,11 +184,11 @@ namespace QuavoDor.Tests
             var shown = Run(page, "jQuery('.xdsoft_month span').text() + '|' + jQuery('.xdsoft_time').map(function () { return jQuery(this).text(); }).get()" +
                 " + '|' + jQuery('td.xdsoft_disabled" + Cell(today.AddDays(1)) + "').length");
             Assert.Matches(@"^""\p{IsArabic}+\|8:00 am,10:30 am\|1""$", shown);
-            Run(page, "jQuery('td" + Cell(today.AddDays(2)) + "').trigger('click')");
+            Run(page, "jQuery('td" + Cell(today.AddDays(2)) + "')[0].dispatchEvent(new MouseEvent('click', {bubbles: true}))");
             Assert.StartsWith(Day(today.AddDays(2)) + " ", Assert.Single(picked));
 
             picker.Cleanup();
-            Assert.StartsWith("\"" + Day(today.AddDays(3)), Run(page, "jQuery('td" + Cell(today.AddDays(3)) + "').trigger('click'); jQuery('#datetimepicker3').val()"));
+            Assert.StartsWith("\"" + Day(today.AddDays(3)), Run(page, "jQuery('td" + Cell(today.AddDays(3)) + "')[0].dispatchEvent(new MouseEvent('click', {bubbles: true})); jQuery('#datetimepicker3').val()"));
             Assert.Single(picked);
         }
 
